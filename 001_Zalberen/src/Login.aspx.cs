@@ -102,7 +102,7 @@ namespace SiteMan
 			string userAddress = Request.UserHostAddress;
 			if (!machines.Contains(userAddress))
 			{
-				int maxMachines = (int)Application["MaxMachines"];
+				int maxMachines = (int)Application["Max_Machines"];
 				if (machines.Count < maxMachines)
 				{
 					// store this machine
@@ -153,6 +153,7 @@ namespace SiteMan
 			{
 				if (user.Password == password)
 				{
+					CheckLicenses();
 					bool bFlag = AddSession();
 					if (bFlag)
 						FormsAuthentication.RedirectFromLoginPage(userName, PersistForms.Checked);

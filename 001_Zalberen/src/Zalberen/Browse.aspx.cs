@@ -786,7 +786,7 @@ namespace SiteMan
       User user = (User) userMap[userName];
 
       string dir = user.Dir;
-      int pos = relDir.IndexOf(dir);
+      int pos = relDir.Replace("/", "\\").IndexOf(dir);
       if (pos == -1 &&
 	  dir.Length != 0)
 	{

@@ -22,8 +22,8 @@ public class CopyDir
       {
 	return false;
       }
-      string fullTargetDir = targetDir + "\\" + dir;
-      string fullSourceDir = sourceDir + "\\" + dir;
+      string fullTargetDir = targetDir + "\\" + dir.Name;
+      string fullSourceDir = sourceDir + "\\" + dir.Name;
       bool copyResult = Copy(fullSourceDir, fullTargetDir);
       if (!copyResult)
       {

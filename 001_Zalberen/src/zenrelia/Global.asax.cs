@@ -145,7 +145,7 @@ namespace SiteMan
 			try
 			{
 				WebService webService = new WebService();
-				string fileName = Server.MapPath("ads.xml");
+				string fileName = Server.MapPath("Ads.xml");
 				string content = "";
 				bool b = webService.GetAdvertiseFile(out content);
 				if (b)

@@ -36,10 +36,10 @@ namespace System1
                 string appPath = m_request.PhysicalApplicationPath;
 
                 // Root =  F:\foo\web\music\
-                string root = appPath.TrimEnd('\\');
-                string[] dirs = root.Split('\\');
+                string root = appPath.TrimEnd(System.IO.Path.DirectorySeparatorChar);
+                string[] dirs = root.Split(System.IO.Path.DirectorySeparatorChar);
                 string VirDir = root.Substring(0, root.Length - dirs[dirs.Length - 1].Length);
-                return VirDir.TrimEnd('\\');;
+                return VirDir.TrimEnd(System.IO.Path.DirectorySeparatorChar);;
             }
         }
 

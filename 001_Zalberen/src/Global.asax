@@ -1,0 +1,1 @@
+<%@ Application Inherits="SiteMan.Global" Language="C#" %>

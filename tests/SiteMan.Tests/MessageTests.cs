@@ -1,0 +1,53 @@
+using System;
+using Xunit;
+
+namespace SiteMan.Tests
+{
+	[Collection("Site")]
+	public class MessageTests
+	{
+		private readonly Site site;
+
+		public MessageTests(Site site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void LoginOnAFreshStartShowsTheLicenceRefusal()
+		{
+			site.Restart();
+			string html = site.SignIn("writer").Html;
+			Assert.Contains("<title>SiteMan - Message</title>", html);
+			Assert.Contains("Your token is expired, please contact us to buy a new token", html);
+		}
+
+		[Fact]
+		public void PasteWithNothingCopied()
+		{
+			site.Open(10, 10);
+			string html = site.SignIn("writer").Get("Browse.aspx?Action=paste&RelDir=\\docs&DirName=Paste");
+			Assert.Contains("Nothing to paste, please copy a file or a directory first", html);
+		}
+
+		[Fact]
+		public void PasteAFolderIntoItself()
+		{
+			site.Open(10, 10);
+			site.Folder("self");
+			Browser writer = site.SignIn("writer");
+			writer.Get("Browse.aspx?Action=copy&Type=Type_Dir&File=self&RelDir=\\docs\\self");
+			string html = writer.Get("Browse.aspx?Action=paste&RelDir=\\docs\\self&DirName=Paste");
+			Assert.Contains("A directory can not be pasted into itself", html);
+		}
+
+		[Fact]
+		public void UserWhoseDirDoesNotExist()
+		{
+			site.Open(10, 10);
+			string html = site.SignIn("lost").Html;
+			Assert.Contains("missing is not exist, ask your administrator", html);
+			Assert.Contains("href=\"Browse.aspx\"", html);
+		}
+	}
+}
