@@ -18,7 +18,9 @@ namespace SiteMan.Tests
 		/// </summary>
 		static LibraryTests()
 		{
-			string site = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "system1-" + Guid.NewGuid().ToString("N"));
+			string site = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "system1-tests");
+			if (Directory.Exists(site))
+				Directory.Delete(site, true);
 			foreach (string file in new string[] { "System/Config.txt", "System2/ItemSold.htm" })
 			{
 				Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.Combine(site, file)));
@@ -138,28 +140,32 @@ namespace SiteMan.Tests
 		}
 
 		[Fact]
-		public void AuctionItemSoldMailsTheFilledTemplateToSellerAndBuyer()
+		public void AuctionItemSoldAndTradeMailSendThroughTheMailServer()
 		{
 			List<string> mails = new List<string>();
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 25);
 			listener.Start();
 			Thread server = new Thread(delegate()
 			{
-				for (int i = 0; i < 2; i++)
+				for (int i = 0; i < 3; i++)
 					mails.Add(Receive(listener.AcceptTcpClient()));
 			});
 			server.Start();
 			Mail.AuctionItemSold("seller@localhost", "buyer@localhost", "I7", "Old clock", "10", "Lin", "Mei",
 				"Wang", "Bo", "S9", "2", "25", "5", "1 Seller Road", "2 Buyer Street");
+			TradeMail.SendMail("trade@localhost", "bo@localhost", "<p>Your offer</p>", "Offer");
 			server.Join(20000);
 			listener.Stop();
 
-			Assert.Equal(2, mails.Count);
+			Assert.Equal(3, mails.Count);
 			Assert.Contains("RCPT TO: <seller@localhost>", mails[0]);
 			Assert.Contains("<h3>Item Sold</h3>", mails[0]);
 			Assert.Contains("RCPT TO: <buyer@localhost>", mails[1]);
 			Assert.Contains("<h3>You won the item</h3>", mails[1]);
-			foreach (string mail in mails)
+			Assert.Contains("RCPT TO: <bo@localhost>", mails[2]);
+			Assert.Contains("Subject: Offer", mails[2]);
+			Assert.Contains("<p>Your offer</p>", mails[2]);
+			foreach (string mail in mails.GetRange(0, 2))
 			{
 				Assert.Contains("MAIL FROM: <sales@localhost>", mail);
 				Assert.Contains("<p>Item I7: Old clock</p>", mail);
