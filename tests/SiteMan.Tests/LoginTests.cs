@@ -17,18 +17,14 @@ namespace SiteMan.Tests
 		[Fact]
 		public void WrongPasswordIsRefused()
 		{
-			Browser browser = new Browser(site);
-			browser.Get("Login.aspx");
-			string html = browser.Post("Login.aspx", "UserID=writer", "UserPass=Secret", "Submit=Login");
+			string html = site.SignIn("writer", "Secret").Html;
 			Assert.Contains("Invalid Credentials: Please try again.", html);
 		}
 
 		[Fact]
 		public void RightPasswordWithNameInOtherCaseShowsBrowse()
 		{
-			Browser browser = new Browser(site);
-			browser.Get("Login.aspx");
-			string html = browser.Post("Login.aspx", "UserID=WRITER", "UserPass=secret", "Submit=Login");
+			string html = site.SignIn("WRITER").Html;
 			Assert.Contains("<title>SiteMan</title>", html);
 			Assert.Contains("var relDir = '\\\\docs';", html);
 		}

@@ -120,11 +120,11 @@ namespace SiteMan.Tests
 		/// <summary>
 		/// signs in through Login.aspx
 		/// </summary>
-		public Browser SignIn(string user)
+		public Browser SignIn(string user, string password = "secret")
 		{
 			Browser browser = new Browser(this);
 			browser.Get("Login.aspx");
-			browser.Post("Login.aspx", "UserID=" + user, "UserPass=secret", "Submit=Login");
+			browser.Post("Login.aspx", "UserID=" + user, "UserPass=" + password, "Submit=Login");
 			return browser;
 		}
 
