@@ -310,7 +310,8 @@ namespace SiteMan
 			System.Diagnostics.Trace.WriteLine("The User file : " + fileName);
 			if (fileName == null)
 			{
-				return new SortedList();
+				app.Application["UserMap"] = new SortedList();	// regist the user map
+				return (SortedList)app.Application["UserMap"];
 			}
 
 			DataSet ds = new DataSet();

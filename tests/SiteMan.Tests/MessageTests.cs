@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace SiteMan.Tests
@@ -20,6 +21,29 @@ namespace SiteMan.Tests
 			string html = site.SignIn("writer").Html;
 			Assert.Contains("<title>SiteMan - Message</title>", html);
 			Assert.Contains("Your token is expired, please contact us to buy a new token", html);
+		}
+
+		[Fact]
+		public void UserFilePathWithoutUsersFileShowsItsError()
+		{
+			string config = System.IO.Path.Combine(site.Root, "SiteMan", "Web.config");
+			string original = File.ReadAllText(config);
+			string error = "Error: The file " + site.Root + "/nowhere\\Users.xml is not exist.";
+			try
+			{
+				File.WriteAllText(config, original.Replace("<system.web>",
+					"<appSettings><add key=\"UserFilePath\" value=\"" + site.Root + "/nowhere\" /></appSettings><system.web>"));
+				site.Restart();
+				Assert.Contains(error, new Browser(site).Get("Login.aspx"));
+				string html = site.SignIn("writer").Html;
+				Assert.Contains("<title>SiteMan - Message</title>", html);
+				Assert.Contains(error, html);
+			}
+			finally
+			{
+				File.WriteAllText(config, original);
+				site.Restart();
+			}
 		}
 
 		[Fact]
