@@ -151,7 +151,7 @@ namespace SiteMan.Tests
 					mails.Add(Receive(listener.AcceptTcpClient()));
 			});
 			server.Start();
-			Mail.AuctionItemSold("seller@localhost", "buyer@localhost", "I7", "Old clock", "10", "Lin", "Mei",
+			Mail.AuctionItemSold("seller@localhost", "buyer@localhost", "I7", "Clock & key", "10", "Lin", "Mei",
 				"Wang", "Bo", "S9", "2", "25", "5", "1 Seller Road", "2 Buyer Street");
 			TradeMail.SendMail("trade@localhost", "bo@localhost", "<p>Your offer</p>", "Offer");
 			server.Join(20000);
@@ -168,7 +168,7 @@ namespace SiteMan.Tests
 			foreach (string mail in mails.GetRange(0, 2))
 			{
 				Assert.Contains("MAIL FROM: <sales@localhost>", mail);
-				Assert.Contains("<p>Item I7: Old clock</p>", mail);
+				Assert.Contains("<p>Item I7: Clock &amp; key</p>", mail);
 				Assert.Contains("<p>Buyer: Bo Wang (buyer@localhost)<br>2 Buyer Street</p>", mail);
 				Assert.DoesNotContain("$", mail);
 			}
@@ -218,9 +218,16 @@ namespace SiteMan.Tests
 			Assert.Contains("<Item>Item 21</Item>", xml);
 			Assert.DoesNotContain("<Item>Item 20</Item>", xml);
 
+			PageDivider wide = new PageDivider(2);
+			map.Remove("Page");
+			new PageDivider().CreateXml(Rows(25), map);
+			xml = wide.CreateXml(Rows(25), map);
+			Assert.Contains("<CurPage>1</CurPage>", xml);
+			Assert.Contains("<NumItems>25</NumItems>", xml);
+
 			ShowFeedback feedback = new ShowFeedback("joe");
-			PageDivider.PageSize = 2;
-			PageDivider.PagesPerSet = 3;
+			feedback.PageSize = 2;
+			feedback.PagesPerSet = 3;
 			map["Page"] = "5";
 			xml = feedback.CreateXml(Rows(25), map);
 			Assert.Contains("<OwnerID>joe</OwnerID>", xml);
@@ -239,6 +246,7 @@ namespace SiteMan.Tests
 			URL url = new URL(new Uri("http://www.example.com:8080/uic/WebForm1.aspx?a=1"));
 			Assert.Equal("http://www.example.com:8080", url.Domain);
 			Assert.Equal("uic", url.VirtualDir);
+			Assert.Equal("", new URL(new Uri("http://www.example.com/WebForm1.aspx")).VirtualDir);
 		}
 	}
 }

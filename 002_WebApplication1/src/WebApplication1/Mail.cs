@@ -65,24 +65,24 @@ namespace System1
             string Msg = _Msg;
 
             // Replace fields
-            Msg = Msg.Replace("$ItemID$", itemId);
-            Msg = Msg.Replace("$title$", title);
-            Msg = Msg.Replace("$price$", price);
-            Msg = Msg.Replace("$total$", total);
+            Msg = Msg.Replace("$ItemID$", HttpUtility.HtmlEncode(itemId));
+            Msg = Msg.Replace("$title$", HttpUtility.HtmlEncode(title));
+            Msg = Msg.Replace("$price$", HttpUtility.HtmlEncode(price));
+            Msg = Msg.Replace("$total$", HttpUtility.HtmlEncode(total));
 
-            Msg = Msg.Replace("$seller$", seller);
-            Msg = Msg.Replace("$buyer$", buyer);
+            Msg = Msg.Replace("$seller$", HttpUtility.HtmlEncode(seller));
+            Msg = Msg.Replace("$buyer$", HttpUtility.HtmlEncode(buyer));
 
-            Msg = Msg.Replace("$s_ln$", s_ln);
-            Msg = Msg.Replace("$s_fn$", s_fn);
-            Msg = Msg.Replace("$b_ln$", b_ln);
-            Msg = Msg.Replace("$b_fn$", b_fn);
-            Msg = Msg.Replace("$SoldID$", soldId);
-            Msg = Msg.Replace("$quantity$", quantity);
-            Msg = Msg.Replace("$shipping$", shipping);
+            Msg = Msg.Replace("$s_ln$", HttpUtility.HtmlEncode(s_ln));
+            Msg = Msg.Replace("$s_fn$", HttpUtility.HtmlEncode(s_fn));
+            Msg = Msg.Replace("$b_ln$", HttpUtility.HtmlEncode(b_ln));
+            Msg = Msg.Replace("$b_fn$", HttpUtility.HtmlEncode(b_fn));
+            Msg = Msg.Replace("$SoldID$", HttpUtility.HtmlEncode(soldId));
+            Msg = Msg.Replace("$quantity$", HttpUtility.HtmlEncode(quantity));
+            Msg = Msg.Replace("$shipping$", HttpUtility.HtmlEncode(shipping));
 
-            Msg = Msg.Replace("$seller_addr$", seller_addr);
-            Msg = Msg.Replace("$buyer_addr$", buyer_addr);
+            Msg = Msg.Replace("$seller_addr$", HttpUtility.HtmlEncode(seller_addr));
+            Msg = Msg.Replace("$buyer_addr$", HttpUtility.HtmlEncode(buyer_addr));
 
 
             // Send the mail to seller 

@@ -9,8 +9,8 @@ namespace System1
     /// </summary>
     public class PageDivider
     {
-        private static int pages_per_set = 10;
-        private static int page_size = 20;
+        private int pages_per_set = 10;
+        private int page_size = 20;
 
         public PageDivider()
         {
@@ -24,13 +24,13 @@ namespace System1
             pages_per_set = Convert.ToInt32(Config.Settings["PagesPerSet"]);
         }
 
-        public static int PageSize
+        public int PageSize
         {
             set { page_size = value; }
 
         }
 
-        public static int PagesPerSet
+        public int PagesPerSet
         {
             set { pages_per_set = value; }
         }
@@ -62,6 +62,10 @@ namespace System1
 
             // Correct the current page
             int CurrentPage = System.Convert.ToInt32(sCurPage); //First Page by default
+            if (CurrentPage < 1)
+            {
+                CurrentPage = 1;
+            }
             if (CurrentPage > Pages)
             {
                 CurrentPage = Pages;

@@ -33,6 +33,10 @@ namespace System1
                 //  1234
 
                 int index = path.IndexOf('/', 1);
+                if (index == -1)
+                {
+                    return "";
+                }
                 string virDir = path.Substring(1, index - 1);
                 return virDir;
             }
