@@ -8,7 +8,7 @@
         var form = document.getElementById("Form1");
         form.Action.value = action;
         form.DirName.value = dirName;
-        form.action = "Browse.aspx?RelDir=" + encodeURIComponent(relDir);
+        form.action = "Browse.aspx?RelDir=" + encodeURIComponent(document.getElementById("RelDir").value);
         form.submit();
       }
 

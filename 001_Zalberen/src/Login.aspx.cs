@@ -46,7 +46,7 @@ namespace SiteMan
 			}
 
 			// Check Errors
-			string error = (string)Application["SystemError"];
+			string error = Application["SystemError"] is ErrorMessage ? ((ErrorMessage)Application["SystemError"]).Message : (string)Application["SystemError"];
 			if (error != null)
 				Msg.Text = error;
 

@@ -332,17 +332,20 @@ namespace SiteMan
 					reader.Close();
 			}
 
-			DataTable table = ds.Tables[0];
+			DataTable table = ds.Tables.Count != 0 ? ds.Tables[0] : new DataTable();
 			char[] trim = {'\t', '\n', ' ', '\r'};
 			SortedList users = new SortedList();
 			app.Application["UserMap"] = users;	// regist the user map
+			foreach (string column in new string[] {"Name", "Password", "Dir", "AccessRight"})
+				if (!table.Columns.Contains(column))
+					table.Columns.Add(column);	// a missing field reads as null
 			foreach (DataRow row in table.Rows)
 			{
 				// get the name
-				string name = (string)row["Name"];
-				string password = (string)row["Password"];
-				string dir = (string)row["Dir"];
-				string right = (string)row["AccessRight"];
+				string name = row["Name"] as string;
+				string password = row["Password"] as string;
+				string dir = row["Dir"] as string;
+				string right = row["AccessRight"] as string;
 				if (name == null ||
 					password == null ||
 					dir == null ||

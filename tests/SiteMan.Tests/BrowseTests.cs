@@ -20,13 +20,17 @@ namespace SiteMan.Tests
 		[Fact]
 		public void ListingShowsTheUsersDirAndKeepsHimInside()
 		{
-			site.Folder("listing", "note.txt", "hello");
+			site.Folder("listing", "note.txt", "hello", "Tom & Jerry.txt", "x");
 			Assert.Contains("[listing]", writer.Get("Browse.aspx"));
 			Assert.Contains("<td>note.txt</td>", writer.Get("Browse.aspx?RelDir=\\docs\\listing"));
+			Assert.Contains("<td>Tom &amp; Jerry.txt</td>", writer.Html);
 
 			string html = writer.Get("Browse.aspx?RelDir=\\SiteMan");
-			Assert.Contains("var relDir = '\\\\docs';", html);
+			Assert.Contains("id=\"RelDir\" value=\"\\docs\"", html);
 			Assert.DoesNotContain("[System]", html);
+
+			Directory.CreateDirectory(Path.Combine(site.Root, "docs2", "other"));
+			Assert.DoesNotContain("[other]", writer.Get("Browse.aspx?RelDir=\\docs2"));
 		}
 
 		[Fact]
@@ -50,6 +54,9 @@ namespace SiteMan.Tests
 			Assert.DoesNotContain("<td>f5</td>", html);
 			Assert.Contains("Page=3\">3</a>", html);
 			Assert.Contains("(3 pages)", html);
+
+			writer.Post("Browse.aspx?RelDir=\\docs", "Columns=0", "ItemsPerColumn=2", "Set=Set");
+			Assert.Contains("(3 pages)", writer.Get("Browse.aspx?RelDir=\\docs\\paged&Page=2"));
 		}
 
 		[Fact]
@@ -60,6 +67,14 @@ namespace SiteMan.Tests
 			string html = writer.Upload("Browse.aspx?RelDir=\\docs\\upload", "up.txt", "uploaded");
 			Assert.Equal("uploaded", File.ReadAllText(Path.Combine(dir, "up.txt")));
 			Assert.Contains("<td>up.txt</td>", html);
+
+			writer.Upload("Browse.aspx?RelDir=\\docs\\upload", "/home/me/up2.txt", "from a path");
+			Assert.Equal("from a path", File.ReadAllText(Path.Combine(dir, "up2.txt")));
+
+			Directory.CreateDirectory(Path.Combine(dir, "taken.txt"));
+			html = writer.Upload("Browse.aspx?RelDir=\\docs\\upload", "taken.txt", "x");
+			Assert.Contains("Falied to upload taken.txt", html);
+			Assert.DoesNotContain(site.Root, html);
 		}
 
 		[Fact]
@@ -70,6 +85,10 @@ namespace SiteMan.Tests
 			string html = writer.Post("Browse.aspx?RelDir=\\docs\\create", "Action=create", "DirName=made");
 			Assert.True(Directory.Exists(Path.Combine(dir, "made")));
 			Assert.Contains("[made]", html);
+
+			File.WriteAllText(Path.Combine(dir, "R&D"), "x");
+			html = writer.Post("Browse.aspx?RelDir=\\docs\\create", "Action=create", "DirName=R&D");
+			Assert.Contains("Failed to create directory: R&amp;D", html);
 		}
 
 		[Fact]
@@ -81,6 +100,9 @@ namespace SiteMan.Tests
 			Assert.True(File.Exists(Path.Combine(dir, "new.txt")));
 			Assert.False(File.Exists(Path.Combine(dir, "old.txt")));
 			Assert.Contains("<td>new.txt</td>", html);
+
+			html = writer.Post("Browse.aspx?RelDir=\\docs\\rename", "Action=rename", "DirName=NewName=c.txt;File=a&b.txt;Type=Type_File");
+			Assert.Contains("Failed to rename: a&amp;b.txt to c.txt", html);
 		}
 
 		[Fact]
@@ -90,6 +112,9 @@ namespace SiteMan.Tests
 			string html = writer.Get("Browse.aspx?Action=delete&Type=Type_File&File=gone.txt&RelDir=\\docs\\delete");
 			Assert.False(File.Exists(Path.Combine(dir, "gone.txt")));
 			Assert.DoesNotContain("<td>gone.txt</td>", html);
+
+			html = writer.Get("Browse.aspx?Action=delete&Type=Type_Dir&File=R%26D&RelDir=\\docs\\delete");
+			Assert.Contains("Failed to delete R&amp;D", html);
 		}
 
 		[Fact]
@@ -109,11 +134,12 @@ namespace SiteMan.Tests
 			string source = site.Folder("tree");
 			Directory.CreateDirectory(Path.Combine(source, "sub"));
 			File.WriteAllText(Path.Combine(source, "sub", "leaf.txt"), "leaf");
-			string target = site.Folder("forest");
-			writer.Get("Browse.aspx?Action=copy&Type=Type_Dir&File=tree&RelDir=\\docs\\tree");
-			string html = writer.Get("Browse.aspx?Action=paste&RelDir=\\docs\\forest&DirName=Paste");
+			string target = site.Folder("treehouse");
+			writer.Get("Browse.aspx?Action=copy&Type=Type_Dir&File=tree&RelDir=\\docs");
+			string html = writer.Get("Browse.aspx?Action=paste&RelDir=\\docs\\treehouse&DirName=Paste");
 			Assert.Equal("leaf", File.ReadAllText(Path.Combine(target, "tree", "sub", "leaf.txt")));
 			Assert.Contains("[tree]", html);
+			Assert.False(Directory.Exists(Path.Combine(target, "tree", "tree")));
 		}
 
 		[Fact]

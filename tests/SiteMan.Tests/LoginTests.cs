@@ -26,7 +26,7 @@ namespace SiteMan.Tests
 		{
 			string html = site.SignIn("WRITER").Html;
 			Assert.Contains("<title>SiteMan</title>", html);
-			Assert.Contains("var relDir = '\\\\docs';", html);
+			Assert.Contains("id=\"RelDir\" value=\"\\docs\"", html);
 		}
 
 		[Fact]

@@ -24,26 +24,40 @@ namespace SiteMan.Tests
 		}
 
 		[Fact]
-		public void UserFilePathWithoutUsersFileShowsItsError()
+		public void UserFilePathWithoutAGoodUsersFileShowsItsError()
 		{
 			string config = System.IO.Path.Combine(site.Root, "SiteMan", "Web.config");
 			string original = File.ReadAllText(config);
 			string error = "Error: The file " + site.Root + "/nowhere\\Users.xml is not exist.";
+			string users = System.IO.Path.Combine(site.Root, "users");
+			Directory.CreateDirectory(users);
 			try
 			{
-				File.WriteAllText(config, original.Replace("<system.web>",
-					"<appSettings><add key=\"UserFilePath\" value=\"" + site.Root + "/nowhere\" /></appSettings><system.web>"));
-				site.Restart();
-				Assert.Contains(error, new Browser(site).Get("Login.aspx"));
+				Assert.Contains(error, StartWithUserFilePath(config, original, site.Root + "/nowhere"));
 				string html = site.SignIn("writer").Html;
 				Assert.Contains("<title>SiteMan - Message</title>", html);
 				Assert.Contains(error, html);
+
+				File.WriteAllText(System.IO.Path.Combine(users, "Users.xml"), "no users yet");
+				Assert.Contains("Unable to access " + users + "\\Users.xml", StartWithUserFilePath(config, original, users));
+
+				File.WriteAllText(System.IO.Path.Combine(users, "Users.xml"), "<Users><User><Name>a</Name><Password>p</Password>"
+					+ "<AccessRight>read</AccessRight></User></Users>");
+				Assert.Contains("Invalid format in " + users + "\\Users.xml", StartWithUserFilePath(config, original, users));
 			}
 			finally
 			{
 				File.WriteAllText(config, original);
 				site.Restart();
 			}
+		}
+
+		string StartWithUserFilePath(string config, string original, string folder)
+		{
+			File.WriteAllText(config, original.Replace("<system.web>",
+				"<appSettings><add key=\"UserFilePath\" value=\"" + folder + "\" /></appSettings><system.web>"));
+			site.Restart();
+			return new Browser(site).Get("Login.aspx");
 		}
 
 		[Fact]
@@ -60,7 +74,7 @@ namespace SiteMan.Tests
 			site.Open(10, 10);
 			site.Folder("self");
 			Browser writer = site.SignIn("writer");
-			writer.Get("Browse.aspx?Action=copy&Type=Type_Dir&File=self&RelDir=\\docs\\self");
+			writer.Get("Browse.aspx?Action=copy&Type=Type_Dir&File=self&RelDir=\\docs");
 			string html = writer.Get("Browse.aspx?Action=paste&RelDir=\\docs\\self&DirName=Paste");
 			Assert.Contains("A directory can not be pasted into itself", html);
 		}

@@ -124,6 +124,10 @@ namespace SiteMan
       string rootDir;
       string sourcePath = FullPath(obj.RelDir, out rootDir);
       string targetPath = FullPath(relDir, out rootDir);
+      if (!IsInFolder(sourcePath, obj.FileName))
+      {
+	return false;
+      }
 
       bool retVal = true;
       string newDir = Request["DirName"];
@@ -144,7 +148,8 @@ namespace SiteMan
 
       if (obj.Type == "Type_Dir")
       {
-	if (targetPath.IndexOf(sourcePath) != -1)
+	sourcePath = sourcePath + "\\" + obj.FileName;
+	if ((targetPath + "\\").IndexOf(sourcePath + "\\") != -1)
 	{
 	  Server.Transfer("Common/Message.aspx?Message=Illegal_Paste");
 	}
@@ -190,8 +195,21 @@ namespace SiteMan
       rootDir = path.RootPhysicalPath;
 
       string dirFullPath = rootDir + relDir.Replace("/", "\\");
+      // keep the path inside the root
+      if (System.IO.Path.GetFullPath(dirFullPath + "\\").IndexOf(System.IO.Path.GetFullPath(rootDir + "\\")) != 0)
+      {
+	dirFullPath = rootDir;
+      }
 
       return dirFullPath;
+    }
+
+    //
+    // a name keeps its path inside its folder
+    //
+    bool IsInFolder(string dirPath, string name)
+    {
+      return System.IO.Path.GetFileName(System.IO.Path.GetFullPath(dirPath + "\\" + name)) == name;
     }
 
     string Right
@@ -267,31 +285,31 @@ namespace SiteMan
       Server.MapPath(null);
 
       xml += xmlFormatter.beginTag("Items", false);
-      xml += newItems;
+      xml += Server.HtmlEncode(newItems);
       xml += xmlFormatter.endTag("Items", false);
 
       xml += xmlFormatter.beginTag("Columns", false);
-      xml += newColumns;
+      xml += Server.HtmlEncode(newColumns);
       xml += xmlFormatter.endTag("Columns", false);
 
       xml += xmlFormatter.beginTag("SortBy", false);
-      xml += sortBy;
+      xml += Server.HtmlEncode(sortBy);
       xml += xmlFormatter.endTag("SortBy", false);
 
       xml += xmlFormatter.beginTag("RootDir", false);
-      xml += rootDir.ToString();
+      xml += Server.HtmlEncode(rootDir.ToString());
       xml += xmlFormatter.endTag("RootDir", false);
 
       xml += xmlFormatter.beginTag("FullPath", false);
-      xml += fullPath.ToString();
+      xml += Server.HtmlEncode(fullPath.ToString());
       xml += xmlFormatter.endTag("FullPath", false);
 
       xml += xmlFormatter.beginTag("RelDir", false);
-      xml += relDir;
+      xml += Server.HtmlEncode(relDir);
       xml += xmlFormatter.endTag("RelDir", false);
 
       xml += xmlFormatter.beginTag("RelDir2", false);
-      xml += relDir.Replace("\\", "\\\\");
+      xml += Server.HtmlEncode(relDir.Replace("\\", "\\\\"));
       xml += xmlFormatter.endTag("RelDir2", false);
 
       xml += xmlFormatter.beginTag("Right", false);
@@ -329,7 +347,7 @@ namespace SiteMan
 	    xml += xmlFormatter.endTag("Type", false);
 
 	    xml += xmlFormatter.beginTag("Name", false);
-	    xml += fileInfo.Name;
+	    xml += Server.HtmlEncode(fileInfo.Name);
 	    xml += xmlFormatter.endTag("Name", false);
 
 	    xml += xmlFormatter.beginTag("Name2", false);
@@ -373,7 +391,7 @@ namespace SiteMan
 	    xml += xmlFormatter.endTag("Type", false);
 
 	    xml += xmlFormatter.beginTag("Name", false);
-	    xml += dirInfo2.Name;
+	    xml += Server.HtmlEncode(dirInfo2.Name);
 	    xml += xmlFormatter.endTag("Name", false);
 
 	    xml += xmlFormatter.beginTag("Name2", false);
@@ -417,7 +435,7 @@ namespace SiteMan
 	xml += xmlFormatter.beginTag("Dir", false);
 
 	xml += xmlFormatter.beginTag("Name", false);
-	xml += dir.Name;
+	xml += Server.HtmlEncode(dir.Name);
 	xml += xmlFormatter.endTag("Name", false);
 
 	xml += xmlFormatter.beginTag("Time", false);
@@ -512,11 +530,11 @@ namespace SiteMan
 	dirNamesRel = dirNamesRel + "\\" + dirName;
 	xml += xmlFormatter.beginTag("SubDir", true);
 	xml += xmlFormatter.beginTag("Name", false);
-	xml += dirName;
+	xml += Server.HtmlEncode(dirName);
 	xml += xmlFormatter.endTag("Name", false);
 
 	xml += xmlFormatter.beginTag("RelDir", false);
-	xml += dirNamesRel;
+	xml += Server.HtmlEncode(dirNamesRel);
 	xml += xmlFormatter.endTag("RelDir", false);
 
 	xml += xmlFormatter.endTag("SubDir", true);
@@ -583,7 +601,7 @@ namespace SiteMan
 	}
 
 	string shortName = fileName;
-	int pos = fileName.LastIndexOf('\\');
+	int pos = fileName.LastIndexOfAny(new char[] {'\\', '/'});
 	if (pos != -1)
 	{
 	  shortName = fileName.Substring(pos);
@@ -608,7 +626,8 @@ namespace SiteMan
 	}
 	catch (Exception ex)
 	{
-	  Message.InnerHtml = "<font color=\"red\">Falied to upload " + fileName + " - " + ex.ToString() + "</font>";
+	  System.Diagnostics.Trace.WriteLine("Falied to upload " + fileName + " - " + ex.ToString());
+	  Message.InnerHtml = "<font color=\"red\">Falied to upload " + Server.HtmlEncode(fileName) + "</font>";
 	}
       }
       else
@@ -619,8 +638,12 @@ namespace SiteMan
 
     private void Set_Click(object sender, System.EventArgs e)
     {
-      Session["Items"] = ItemsPerColumn.Text;
-      Session["Columns"] = Columns.Text;
+      if (Utilities.IsInteger(ItemsPerColumn.Text) && Convert.ToInt32(ItemsPerColumn.Text) > 0
+	  && Utilities.IsInteger(Columns.Text) && Convert.ToInt32(Columns.Text) > 0)
+      {
+	Session["Items"] = ItemsPerColumn.Text;
+	Session["Columns"] = Columns.Text;
+      }
 
       string url = "Browse.aspx";
       Response.Redirect(url);
@@ -643,6 +666,10 @@ namespace SiteMan
       try
       {
 	string path = dirFullPath + "\\" + name;
+	if (!IsInFolder(dirFullPath, name))
+	{
+	  throw new ArgumentException(name);
+	}
 	if (type == "Type_File")
 	{
 	  FileInfo fileInfo = new FileInfo(path);
@@ -656,7 +683,7 @@ namespace SiteMan
       }
       catch
       {
-	Message.InnerHtml = "<font color=\"red\"><b>Failed to delete " + name + " </b></font>";
+	Message.InnerHtml = "<font color=\"red\"><b>Failed to delete " + Server.HtmlEncode(name) + " </b></font>";
       }
     }
 
@@ -710,6 +737,10 @@ namespace SiteMan
 
       try
       {
+	if (!IsInFolder(DirFullPath, name) || !IsInFolder(DirFullPath, newName))
+	{
+	  throw new ArgumentException(newName);
+	}
 	if (type == "Type_File")
 	{
 	  File.Move(newPath, oldPath);
@@ -724,7 +755,7 @@ namespace SiteMan
       }
       catch
       {
-	Message.InnerHtml = "<font color=\"red\"><b>Failed to rename: " + name + " to " + newName + " </b></font>";
+	Message.InnerHtml = "<font color=\"red\"><b>Failed to rename: " + Server.HtmlEncode(name) + " to " + Server.HtmlEncode(newName) + " </b></font>";
       }
     }
 
@@ -749,7 +780,7 @@ namespace SiteMan
 	}
 	catch
 	{
-	  Message.InnerHtml = "<font color=\"red\"><b>Failed to create directory: " + name + " </b></font>";
+	  Message.InnerHtml = "<font color=\"red\"><b>Failed to create directory: " + Server.HtmlEncode(name) + " </b></font>";
 	}
       }
     }
@@ -786,8 +817,9 @@ namespace SiteMan
       User user = (User) userMap[userName];
 
       string dir = user.Dir;
-      int pos = relDir.Replace("/", "\\").IndexOf(dir);
-      if (pos == -1 &&
+      string rootDir;
+      int pos = System.IO.Path.GetFullPath(FullPath(relDir, out rootDir) + "\\").IndexOf(System.IO.Path.GetFullPath(rootDir + dir + "\\"));
+      if (pos != 0 &&
 	  dir.Length != 0)
 	{
 	  Server.Transfer("Browse.aspx?RelDir=" + dir);	

@@ -8,7 +8,7 @@
   <xsl:variable name="write" select="/Directory/Right = 'write'" />
 
   <xsl:template match="/Directory">
-    <script type="text/javascript">var relDir = '<xsl:value-of select="RelDir2" />';</script>
+    <input type="hidden" id="RelDir" value="{RelDir}" />
     <p>
       <xsl:for-each select="SubDirs/SubDir">
         \ <a href="Browse.aspx?RelDir={RelDir}"><xsl:value-of select="Name" /></a>
@@ -50,18 +50,11 @@
       <xsl:if test="$write">
         <td>
           <a href="Browse.aspx?Action=delete&amp;Type={Type}&amp;File={Name2}&amp;RelDir={$relDir}"
-             onclick="return confirm('Delete {Name}?')">Delete</a>
+             title="{Name}" onclick="return confirm('Delete ' + this.title + '?')">Delete</a>
           <xsl:text> </xsl:text>
-          <xsl:choose>
-            <xsl:when test="Type = 'Type_Dir'">
-              <a href="Browse.aspx?Action=copy&amp;Type={Type}&amp;File={Name2}&amp;RelDir={$relDir}\{Name2}">Copy</a>
-            </xsl:when>
-            <xsl:otherwise>
-              <a href="Browse.aspx?Action=copy&amp;Type={Type}&amp;File={Name2}&amp;RelDir={$relDir}">Copy</a>
-            </xsl:otherwise>
-          </xsl:choose>
+          <a href="Browse.aspx?Action=copy&amp;Type={Type}&amp;File={Name2}&amp;RelDir={$relDir}">Copy</a>
           <xsl:text> </xsl:text>
-          <a href="javascript:Rename('{Type}', '{Name}')">Rename</a>
+          <a href="javascript:void(0)" title="{Name}" onclick="Rename('{Type}', this.title)">Rename</a>
         </td>
       </xsl:if>
     </tr>
