@@ -13,10 +13,10 @@ mkdir -p "$root/SiteMan"
 root=$(cd "$root" && pwd)
 app=$root/SiteMan
 
-[ -n "$SITEMAN_NO_BUILD" ] || dotnet build "$repo/001_Zalberen/Siteman.csproj" -nologo -v q
+[ -n "$SITEMAN_NO_BUILD" ] || dotnet build "$repo/SiteMan/Siteman.csproj" -nologo -v q
 keep=()
 [ ! -f "$app/System/Users.xml" ] || keep=(--exclude=./System/Users.xml)
-tar -C "$repo/001_Zalberen/src" --exclude='*.cs' --exclude='*.xslt' "${keep[@]}" -cf - . | tar -C "$app" -xf -
+tar -C "$repo/SiteMan/src" --exclude='*.cs' --exclude='*.xslt' "${keep[@]}" -cf - . | tar -C "$app" -xf -
 
 run=$(mktemp -d)
 cat > "$run/nginx.conf" <<CONF

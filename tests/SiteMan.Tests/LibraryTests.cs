@@ -24,7 +24,7 @@ namespace SiteMan.Tests
 			foreach (string file in new string[] { "System/Config.txt", "System2/ItemSold.htm" })
 			{
 				Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.Combine(site, file)));
-				File.Copy(System.IO.Path.Combine(Site.Repo, "002_WebApplication1/src", file), System.IO.Path.Combine(site, file));
+				File.Copy(System.IO.Path.Combine(Site.Repo, "WebApplication1/src", file), System.IO.Path.Combine(site, file));
 			}
 			new Config(site + "/", System.IO.Path.GetFileName(site));
 		}
