@@ -91,8 +91,8 @@ namespace SiteMan
 	}
 	else
 	{
-	  string newPath = CreatXml(dirPath, relDir, rootDir);
-	  DirList1.DocumentContent = newPath;
+	  string xml = CreateXml(dirPath, relDir, rootDir);
+	  DirList1.DocumentContent = xml;
 	  DirList1.Transform = Global.m_xslt;
 	}
       }
@@ -222,7 +222,7 @@ namespace SiteMan
       }
     }
 
-    string CreatXml(string fullPath, string relDir, string rootDir)
+    string CreateXml(string fullPath, string relDir, string rootDir)
     {
       string right = Right;
 
@@ -275,14 +275,12 @@ namespace SiteMan
       ArrayList al = new ArrayList(files);
       al.AddRange(dirs);
 
-      MyCompare reverse = new MyCompare(sortBy);
-      al.Sort(reverse);
+      MyCompare comparer = new MyCompare(sortBy);
+      al.Sort(comparer);
 
       XmlFormatter xmlFormatter = new XmlFormatter();
 
       string xml = xmlFormatter.beginTag("Directory", true);
-
-      Server.MapPath(null);
 
       xml += xmlFormatter.beginTag("Items", false);
       xml += Server.HtmlEncode(newItems);
@@ -297,11 +295,11 @@ namespace SiteMan
       xml += xmlFormatter.endTag("SortBy", false);
 
       xml += xmlFormatter.beginTag("RootDir", false);
-      xml += Server.HtmlEncode(rootDir.ToString());
+      xml += Server.HtmlEncode(rootDir);
       xml += xmlFormatter.endTag("RootDir", false);
 
       xml += xmlFormatter.beginTag("FullPath", false);
-      xml += Server.HtmlEncode(fullPath.ToString());
+      xml += Server.HtmlEncode(fullPath);
       xml += xmlFormatter.endTag("FullPath", false);
 
       xml += xmlFormatter.beginTag("RelDir", false);
@@ -730,8 +728,8 @@ namespace SiteMan
 	return;
       }
 
-      string newPath = DirFullPath + "\\" + name;
-      string oldPath = DirFullPath + "\\" + newName;
+      string oldPath = DirFullPath + "\\" + name;
+      string newPath = DirFullPath + "\\" + newName;
 
       string relDir = Request["RelDir"];
 
@@ -743,11 +741,11 @@ namespace SiteMan
 	}
 	if (type == "Type_File")
 	{
-	  File.Move(newPath, oldPath);
+	  File.Move(oldPath, newPath);
 	}
 	else
 	{
-	  Directory.Move(newPath, oldPath);
+	  Directory.Move(oldPath, newPath);
 	}
 
 	string url = "Browse.aspx?RelDir=" + relDir + clause;
@@ -773,8 +771,7 @@ namespace SiteMan
       {
 	try
 	{
-	  DirectoryInfo dirInfo2 = dirInfo.CreateSubdirectory(name);
-	  string relDir = Request["RelDir"];
+	  dirInfo.CreateSubdirectory(name);
 	  string url = "Browse.aspx?RelDir=" + RelDir;
 	  Response.Redirect(url);
 	}
@@ -891,7 +888,6 @@ namespace SiteMan
       {
 	comparator = TYPE.NAME;
       }
-      comparator = comparator;
     }
 
     int IComparer.Compare(object x, object y)

@@ -1,5 +1,5 @@
 <?xml version="1.0"?>
-<!-- The view of Browse.aspx: renders the XML of Browse.CreatXml -->
+<!-- The view of Browse.aspx: renders the XML of Browse.CreateXml -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:output method="html" />
 

@@ -88,7 +88,7 @@ public class CopyDir
       {
 	try
 	{
-	  DirectoryInfo dirInfo2 = dirInfo.CreateSubdirectory(dirName);
+	  dirInfo.CreateSubdirectory(dirName);
 	  ret = true;
 	}
 	catch
