@@ -51,8 +51,7 @@ namespace System1
 
             // The sitePath;
             _sitePath = root + virDir + "\\";
-            string configX = "System\\Config.txt";
-            string config = _sitePath + configX;
+            string config = _sitePath + "System\\Config.txt";
             Trace.WriteLine("The full path of the config file is : " + config);
             Trace.Flush();
             // Start reading config "key:value" from config file;

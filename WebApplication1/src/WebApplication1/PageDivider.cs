@@ -51,11 +51,8 @@ namespace System1
         {
             string sCurPage = (string)map["Page"];
 
-            int PhyicalTotal = ds.Tables["Table"].Rows.Count;
-
-
             // The number of total items
-            int Total = PhyicalTotal;
+            int Total = ds.Tables["Table"].Rows.Count;
 
             // The number of pages
             int Pages = (Total + (page_size - 1)) / page_size;

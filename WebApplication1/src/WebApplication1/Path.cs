@@ -38,8 +38,8 @@ namespace System1
                 // Root =  F:\foo\web\music\
                 string root = appPath.TrimEnd(System.IO.Path.DirectorySeparatorChar);
                 string[] dirs = root.Split(System.IO.Path.DirectorySeparatorChar);
-                string VirDir = root.Substring(0, root.Length - dirs[dirs.Length - 1].Length);
-                return VirDir.TrimEnd(System.IO.Path.DirectorySeparatorChar);;
+                string parent = root.Substring(0, root.Length - dirs[dirs.Length - 1].Length);
+                return parent.TrimEnd(System.IO.Path.DirectorySeparatorChar);
             }
         }
 
