@@ -826,7 +826,7 @@ namespace SiteMan
   }
 
   //
-  // Dir info class to be stored in session during copy & past operation
+  // Dir info class to be stored in session during copy & paste operation
   //
   public class DirInfo
   {

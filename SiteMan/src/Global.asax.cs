@@ -137,7 +137,7 @@ namespace SiteMan
 		}
 
 		/// <summary>
-		/// 从服务器下载广告文件并保存为 ads.xml
+		/// download the advert file from the server and save it as Ads.xml
 		/// </summary>
 		private void DownloadAdvertiseFile()
 		{

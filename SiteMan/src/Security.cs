@@ -17,7 +17,7 @@ namespace SiteMan
 		private enum TYPE { DENY, PAID, ADV, NOADV };
 		#endregion Member Variables
 
-		#region Construction and Testor
+		#region Construction and Accessor
 		static Security()
 		{
 			m_systemId = SystemId();
@@ -36,7 +36,7 @@ namespace SiteMan
 				return m_systemId;
 			}
 		}
-		#endregion Construction and Testor
+		#endregion Construction and Accessor
 
 		#region Private Methods
 
